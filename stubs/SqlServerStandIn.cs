@@ -132,7 +132,7 @@ namespace Stubs
                 WriteBVarChar(body, "SqlServerStandIn");
                 body.Write(new byte[] { 1, 0, 0, 0 });
             });
-            WriteDone(writer, 0xFD, 0, 0);
+            WriteDone(writer, 0xFD, 0, 0, 0);
         }
 
         private void WriteResult(BinaryWriter writer, byte type, byte[] message)
@@ -151,7 +151,7 @@ namespace Stubs
                 match = DeleteVersionStatement.Match(statement);
                 if (!match.Success) throw new NotSupportedException("Statement not supported: " + statement);
                 int deleted = InMemoryGeodatabase.Find(match.Groups[1].Value).DeleteVersion(parameters["@VersionOwner"] + "." + parameters["@VersionShortName"]);
-                WriteDone(writer, doneToken, 0x10, deleted);
+                WriteDone(writer, doneToken, 0x10, 0xC4, deleted);
             }
             catch (Exception ex)
             {
@@ -166,7 +166,7 @@ namespace Stubs
                     WriteBVarChar(body, "");
                     body.Write(1);
                 });
-                WriteDone(writer, doneToken, 0x02, 0);
+                WriteDone(writer, doneToken, 0x02, 0, 0);
             }
         }
 
@@ -244,14 +244,15 @@ namespace Stubs
                     }
                 }
             }
-            WriteDone(writer, doneToken, 0x10, table.Rows.Count);
+            WriteDone(writer, doneToken, 0x10, 0xC1, table.Rows.Count);
         }
 
-        private static void WriteDone(BinaryWriter writer, byte token, ushort status, long count)
+        // The client counts rows affected only for a command other than SELECT (0xC1); 0xC4 is DELETE.
+        private static void WriteDone(BinaryWriter writer, byte token, ushort status, ushort command, long count)
         {
             writer.Write(token);
             writer.Write(status);
-            writer.Write((ushort)0xC1);
+            writer.Write(command);
             writer.Write(count);
         }
 

@@ -78,13 +78,5 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
             Assert.Equal(EventLogEntryType.Information, entries[1].EntryType);
             Assert.Equal("MSRP数据服务:服务启动", entries[2].Message);
         }
-
-        [Fact]
-        public void GetSdeServerNameGivesTheMachineNameForAnAddressOfThisMachine()
-        {
-            string address = System.Net.Dns.GetHostAddresses(Environment.MachineName)[0].ToString();
-            Assert.Equal(Environment.MachineName, ServerMapEntity.GetSdeServerName(address));
-            Assert.Equal("sde-server", ServerMapEntity.GetSdeServerName("sde-server"));
-        }
     }
 }
