@@ -11,7 +11,7 @@ using ESRI.ArcGIS.Geometry;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
-    public enum esriDatasetType { esriDTAny, esriDTFeatureDataset, esriDTRasterDataset }
+    public enum esriDatasetType { esriDTAny, esriDTFeatureDataset }
     public enum esriVersionAccess { esriVersionAccessPrivate, esriVersionAccessProtected, esriVersionAccessPublic }
 
     public interface IWorkspace { IEnumDataset get_Datasets(esriDatasetType DatasetType); }
@@ -202,7 +202,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IEnumDataset get_Datasets(esriDatasetType DatasetType)
         {
-            return new MemEnum(DatasetType == esriDatasetType.esriDTAny ? Datasets : Datasets.Where(d => d is MemFeatureDataset == (DatasetType == esriDatasetType.esriDTFeatureDataset)));
+            return new MemEnum(DatasetType == esriDatasetType.esriDTAny ? Datasets : (IEnumerable)Datasets.OfType<MemFeatureDataset>());
         }
 
         public IFeatureClass OpenFeatureClass(string Name)
