@@ -302,7 +302,7 @@ namespace ESRI.ArcGIS.Geodatabase
         internal MemFeatureClass Copy()
         {
             MemFeatureClass copy = new MemFeatureClass(Name, AliasName) { Fields = Fields };
-            foreach (MemFeature feature in Features.Values) copy.AddFeature(feature.OID, feature.ShapeCopy, feature.Values.ToArray());
+            foreach (MemFeature feature in Features.Values) copy.AddFeature(feature.OID, feature.ShapeCopy, feature.Values);
             return copy;
         }
     }
@@ -400,7 +400,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public void RestoreRow(int OID)
         {
             MemFeature source = (MemFeature)m_PreReconcile.OpenFeatureClass(Name).GetFeature(OID);
-            ((MemFeatureClass)m_Reconcile.OpenFeatureClass(Name)).AddFeature(OID, source.ShapeCopy, source.Values.ToArray());
+            ((MemFeatureClass)m_Reconcile.OpenFeatureClass(Name)).AddFeature(OID, source.ShapeCopy, source.Values);
         }
 
         private class MemSelectionSet : ISelectionSet
