@@ -72,7 +72,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                     BinaryServerFormatterSinkProvider binaryProv
                         = (BinaryServerFormatterSinkProvider)serverSinkProvider;
                     binaryProv.TypeFilterLevel
-                        = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                        = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                     TcpChannel channel = new TcpChannel(props, clientSinkProvider, serverSinkProvider);
 
                     ChannelServices.RegisterChannel(channel, false);
@@ -134,7 +134,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                                 = serverSinkProvider
                                   as BinaryServerFormatterSinkProvider;
                             binaryProv.TypeFilterLevel
-                                = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                                = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                             //启用服务侦听
                             TcpChannel channel = new TcpChannel(props, clientSinkProvider,
@@ -143,7 +143,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                             //注册为信道服务
                             ChannelServices.RegisterChannel(channel, false);
                         }
-                        else if (Protocol.ToUpper() == "HTTP" || Protocol.ToUpper() == "HTTPS")
+                        else if (Protocol.ToUpper() == "HTTP")
                         {
 
                             
@@ -155,6 +155,8 @@ namespace IXVOTEC.MSRP.ServerCommon
                             ChannelServices.RegisterChannel(Httpchannel, false);
 
                         }
+                        // The HTTP channel itself has no TLS, so an HTTPS entry is not served as plain HTTP.
+                        else throw new NotSupportedException("Protocol not supported: " + Protocol);
 
                         nCount++;
 

@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
+using System.Security;
 using Xunit;
 using static IXVOTEC.MSRP.ServerCommon.Tests.TestSupport;
 
@@ -13,6 +14,11 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
         public string Echo(string Text)
         {
             return Text;
+        }
+
+        public string EchoThrough(EchoObject Other, string Text)
+        {
+            return Other.Echo(Text);
         }
     }
 
@@ -39,6 +45,13 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
                 EchoObject echo = (EchoObject)Activator.GetObject(typeof(EchoObject), protocol.ToLower() + "://127.0.0.1:" + ports[protocol] + "/Echo");
                 Assert.True(RemotingServices.IsTransparentProxy(echo));
                 Assert.Equal("矿图" + protocol, echo.Echo("矿图" + protocol));
+                if (protocol != "TCP") continue;
+                // The binary channels, the server's and the client's listening one, refuse an object reference as an argument.
+                foreach (int listening in new[] { Convert.ToInt32(ports[protocol]), port })
+                {
+                    EchoObject proxy = (EchoObject)Activator.GetObject(typeof(EchoObject), "tcp://127.0.0.1:" + listening + "/Echo");
+                    Assert.Throws<SecurityException>(() => proxy.EchoThrough(new EchoObject(), "回调"));
+                }
             }
         }
 
@@ -51,12 +64,13 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
             Assert.Equal(0, port);
             Assert.Equal("", channelName);
 
-            NameValueCollection ports = new NameValueCollection { { "TCP", "no port" }, { "HTTP", Setting("SecondHttpPort") } };
+            NameValueCollection ports = new NameValueCollection { { "TCP", "no port" }, { "HTTPS", "28040" }, { "HTTP", Setting("SecondHttpPort") } };
             var entries = NewEventLogEntries(() => Assert.True(ServerCommonUtil.RegisterServerChannel("MSRPHalf", ports)));
-            Assert.Contains(entries, e => e.EntryType == EventLogEntryType.Error && e.Message.Contains("在注册服务器信道过程中发生以下错误") && e.Message.Contains("FormatException"));
+            Assert.Contains(entries, e => e.EntryType == EventLogEntryType.Error && e.Message.Contains("在注册服务器信道过程中发生以下错误") && e.Message.Contains("FormatException") && e.Message.Contains("HTTPS"));
+            Assert.Null(ChannelServices.GetChannel("MSRPHalf_HTTPS_28040"));
             Assert.NotNull(ChannelServices.GetChannel("MSRPHalf_HTTP_" + Setting("SecondHttpPort")));
 
-            Assert.False(ServerCommonUtil.RegisterServerChannel("MSRPNone", new NameValueCollection { { "TCP", "no port" } }));
+            Assert.False(ServerCommonUtil.RegisterServerChannel("MSRPNone", new NameValueCollection { { "TCP", "no port" }, { "UDP", "28050" } }));
         }
     }
 
