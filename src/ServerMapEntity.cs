@@ -157,10 +157,12 @@ namespace IXVOTEC.MSRP.ServerCommon
 
                 //特征工作空间
                 IFeatureWorkspace RecentFeatureWorkspace = StartEditingVersionEdit as IFeatureWorkspace;
-                // All three workspaces come from casting the versions. This relies on a version
+                // All four workspaces come from casting the versions. This relies on a version
                 // object also being a feature workspace, which is how ArcObjects versions behave.
                 IFeatureWorkspace PreRelWorkspace = PreReconcileVersionEdit as IFeatureWorkspace;
                 IFeatureWorkspace RelWorkspace = ReconcileVersionEdit as IFeatureWorkspace;
+                // The version being edited, where the conflicts are resolved.
+                IFeatureWorkspace CurWorkspace = pCurVersionEdit as IFeatureWorkspace;
 
                 while (pConfClass != null)
                 {
@@ -181,13 +183,13 @@ namespace IXVOTEC.MSRP.ServerCommon
                         while (intOID != -1)
                         {
                             IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pCurFeatClass = RelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
 
                             //删除该要素O
                             IFeature pDestFeature = pCurFeatClass.GetFeature(intOID);
                             // The edit side deleted this feature and the other side updated it.
-                            // Deleting it in the reconcile version makes the deletion win.
+                            // Deleting it in the edited version makes the deletion win.
                             pDestFeature.Delete();
 
                             intOID = pFeatIds.Next();
@@ -204,7 +206,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                         while (intOID != -1)
                         {
                             IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pCurFeatClass = RelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
 
                             //调整保留该要素
@@ -225,14 +227,14 @@ namespace IXVOTEC.MSRP.ServerCommon
                         while (intOID != -1)
                         {
                             IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pCurFeatClass = RelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
 
                             //将协调前版本中的要素复制到当前版本中
                             IFeature pDestFeature = pCurFeatClass.GetFeature(intOID);
                             // Both sides changed the feature. The pre-reconcile copy, which is
                             // this session's edit, overwrites the attributes and shape of the
-                            // reconcile version's feature.
+                            // edited version's feature.
                             IFeature pSrcFeature = pWillReConFeatureClass.GetFeature(intOID);
                             CloneFeature(pSrcFeature, pDestFeature);
                             intOID = pFeatIds.Next();
@@ -278,6 +280,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                         }
                     }
                 }
+                pDestFeat.Store();
                 return true;
             }
             catch

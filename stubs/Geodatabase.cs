@@ -85,6 +85,7 @@ namespace ESRI.ArcGIS.Geodatabase
         IFields Fields { get; }
         object get_Value(int Index);
         void set_Value(int Index, object Value);
+        void Store();
         void Delete();
     }
     public interface IFields
@@ -296,7 +297,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public IFeature GetFeature(int ID)
         {
             if (!Features.ContainsKey(ID)) throw new ArgumentException("No feature " + ID + " in " + Name);
-            return Features[ID];
+            return new MemFeature(this, ID, Features[ID].Shape, Features[ID].Values);
         }
 
         internal MemFeatureClass Copy()
@@ -368,6 +369,12 @@ namespace ESRI.ArcGIS.Geodatabase
             Values[Index] = Value;
         }
 
+        // A row read by GetFeature is a copy: its changes reach the class only when it is stored.
+        public void Store()
+        {
+            m_Class.Features[OID] = this;
+        }
+
         public void Delete()
         {
             m_Class.Features.Remove(OID);
@@ -378,13 +385,13 @@ namespace ESRI.ArcGIS.Geodatabase
     public class MemConflictClass : IConflictClass, IDataset
     {
         private readonly MemVersion m_PreReconcile;
-        private readonly MemVersion m_Reconcile;
+        private readonly MemVersion m_Edited;
 
-        public MemConflictClass(string Name, MemVersion PreReconcile, MemVersion Reconcile, int[] DeleteUpdates, int[] UpdateDeletes, int[] UpdateUpdates)
+        public MemConflictClass(string Name, MemVersion PreReconcile, MemVersion Edited, int[] DeleteUpdates, int[] UpdateDeletes, int[] UpdateUpdates)
         {
             this.Name = Name;
             m_PreReconcile = PreReconcile;
-            m_Reconcile = Reconcile;
+            m_Edited = Edited;
             this.DeleteUpdates = new MemSelectionSet(DeleteUpdates);
             this.UpdateDeletes = new MemSelectionSet(UpdateDeletes);
             this.UpdateUpdates = new MemSelectionSet(UpdateUpdates);
@@ -396,11 +403,11 @@ namespace ESRI.ArcGIS.Geodatabase
         public ISelectionSet UpdateDeletes { get; private set; }
         public ISelectionSet UpdateUpdates { get; private set; }
 
-        // Puts the pre-reconcile version's row back into the reconcile version.
+        // Puts the pre-reconcile version's row back into the edited version.
         public void RestoreRow(int OID)
         {
             MemFeature source = (MemFeature)m_PreReconcile.OpenFeatureClass(Name).GetFeature(OID);
-            ((MemFeatureClass)m_Reconcile.OpenFeatureClass(Name)).AddFeature(OID, source.ShapeCopy, source.Values);
+            ((MemFeatureClass)m_Edited.OpenFeatureClass(Name)).AddFeature(OID, source.ShapeCopy, source.Values);
         }
 
         private class MemSelectionSet : ISelectionSet

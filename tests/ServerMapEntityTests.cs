@@ -101,19 +101,24 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
             MemFeature edited = ((MemFeatureClass)pre.OpenFeatureClass("SDE.L03_P")).AddFeature(3, Point(10, 20), 99, null, "新井", "", 5.0);
             MemFeatureClass target = (MemFeatureClass)reconcile.OpenFeatureClass("SDE.L03_P");
             target.Features.Remove(2);
+            MemFeatureClass current = (MemFeatureClass)edit.OpenFeatureClass("SDE.L03_P");
+            current.Features.Remove(2);
             edit.PreReconcileVersion = pre;
             edit.ReconcileVersion = reconcile;
             edit.StartEditingVersion = edit;
-            edit.Conflicts.Add(new MemConflictClass("SDE.L03_P", pre, reconcile, new[] { 1 }, new[] { 2 }, new[] { 3 }));
+            edit.Conflicts.Add(new MemConflictClass("SDE.L03_P", pre, edit, new[] { 1 }, new[] { 2 }, new[] { 3 }));
 
             Assert.True(new ServerMapEntity("G01", "M01", null, null).ProcessConflict(edit));
 
-            Assert.False(target.Features.ContainsKey(1));
-            Assert.Equal("井2", target.Features[2].Values[2]);
-            MemFeature merged = target.Features[3];
+            Assert.False(current.Features.ContainsKey(1));
+            Assert.Equal("井2", current.Features[2].Values[2]);
+            MemFeature merged = current.Features[3];
             Assert.NotSame(edited.Shape, merged.Shape);
             Assert.Equal(10, ((PointClass)merged.Shape).X);
             Assert.Equal(new object[] { 3, null, "新井", "备注", 1.0 }, merged.Values);
+            // The reconcile version is left as it was.
+            Assert.Equal(new[] { 1, 3 }, target.Features.Keys);
+            Assert.Equal("井3", target.Features[3].Values[2]);
         }
 
         [Fact]
