@@ -1010,10 +1010,11 @@ namespace IXVOTEC.MSRP.ServerCommon
                 }
                 return lngNeedFeatureLayerName;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure here returns null without logging. The constructor stores the null,
+                // Any failure here is logged and returns null. The constructor stores the null,
                 // and LoadMemoryMap then loads no vector layers.
+                EventLoggerFactory.GetLoggerFactory().FirstEventLogger.LogEvent(ex);
                 return null;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.Linq;
 using ESRI.ArcGIS.Geodatabase;
 using Xunit;
@@ -42,9 +43,11 @@ namespace IXVOTEC.MSRP.ServerCommon.Tests
             CreateGeodatabase();
             SetDictionary(new object[] { "井筒面", 1, 1, 1 }, new object[] { "没有的图层", 1, 1, 1 });
 
-            ServerMapEntity entity = new ServerMapEntity("G01", "M01");
+            ServerMapEntity entity = null;
+            var entries = NewEventLogEntries(() => entity = new ServerMapEntity("G01", "M01"));
 
             Assert.Null(entity.NeedFeatureLayerName);
+            Assert.Contains(entries, e => e.EntryType == EventLogEntryType.Error && e.Message.Contains("没有的图层"));
             Assert.True(entity.LoadMemoryMap());
             Assert.Equal(1, entity.MemoryMap.LayerCount);
         }
