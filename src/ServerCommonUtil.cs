@@ -16,7 +16,7 @@ namespace IXVOTEC.MSRP.ServerCommon
         /// </summary>
         /// <param name="ClientName">客户端的名字,可以随便自己定义</param>
         /// <param name="SubSystemID">客户端的子系统ID</param>
-        /// <param name="ServerProtocol">服务器端服务远程对象使用的通信协议，现在支持TCP());//和HTTP,正面开始我预想可以通过Http穿越防火墙访问，但是实际测试没有成功，最终使用了Tcp/IP的方式（要求服务器端发布的Tcp/IP的端口不被防火墙过滤）</param>
+        /// <param name="ServerProtocol">服务器端服务远程对象使用的通信协议，现在支持TCP和HTTP,正面开始我预想可以通过Http穿越防火墙访问，但是实际测试没有成功，最终使用了Tcp/IP的方式（要求服务器端发布的Tcp/IP的端口不被防火墙过滤）</param>
         /// <param name="ClientDefaultPort">客户端在调用远程对象是默认使用的端口，实际调用中可能会使用其它的端口</param>
         /// <param name="ClientRealPort">客户端在调用远程对象是实际使用的端口</param>
         /// <param name="ClientChannelName">客户端通道名字</param>
@@ -26,15 +26,15 @@ namespace IXVOTEC.MSRP.ServerCommon
             
             try
             {
-                bool bUserTcpChannel = false;
+                bool bUseTcpChannel = false;
                 
                 if (ServerProtocol.ToUpper() == "TCP")
                 {
-                    bUserTcpChannel = true;
+                    bUseTcpChannel = true;
                 }
                 else if (ServerProtocol.ToUpper() == "HTTP" || ServerProtocol.ToUpper() == "HTTPS")
                 {
-                    bUserTcpChannel = false;
+                    bUseTcpChannel = false;
                 }
                 else
                 {
@@ -55,23 +55,19 @@ namespace IXVOTEC.MSRP.ServerCommon
                 ClientChannelName = ClientName + SubSystemID.ToString() + System.DateTime.Now.Millisecond.ToString();
 
                 //以编程方式注册服务器端口
-                String channelName = ClientChannelName;  //注册的通道名尽量避免冲突
-                
                 IDictionary props = new Hashtable();
-                props["name"] = channelName;
+                props["name"] = ClientChannelName;  //注册的通道名尽量避免冲突
                 props["priority"] = "20";
                 props["port"] = ClientRealPort.ToString();
 
-                if (bUserTcpChannel)
+                if (bUseTcpChannel)
                 {
 
-                    IServerFormatterSinkProvider serverSinkProvider
+                    BinaryServerFormatterSinkProvider serverSinkProvider
                         = new BinaryServerFormatterSinkProvider();
                     IClientFormatterSinkProvider clientSinkProvider
                         = new BinaryClientFormatterSinkProvider();
-                    BinaryServerFormatterSinkProvider binaryProv
-                        = (BinaryServerFormatterSinkProvider)serverSinkProvider;
-                    binaryProv.TypeFilterLevel
+                    serverSinkProvider.TypeFilterLevel
                         = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                     TcpChannel channel = new TcpChannel(props, clientSinkProvider, serverSinkProvider);
 
@@ -113,7 +109,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                 string ErrorInfo = "";
                 int nCount = 0;
                  
-                //逐个监听每个通讯端口,如果某个端口监听液态,不影响其它监听
+                //逐个监听每个通讯端口,如果某个端口监听失败,不影响其它监听
                 for (int i = 0; i < ProtocolAndPortInfo.Count; i++)
                 {
                     try
@@ -127,13 +123,10 @@ namespace IXVOTEC.MSRP.ServerCommon
                         props.Add("priority", "20");
                         if (Protocol.ToUpper() == "TCP")
                         {
-                            IServerFormatterSinkProvider serverSinkProvider = new BinaryServerFormatterSinkProvider();
+                            BinaryServerFormatterSinkProvider serverSinkProvider = new BinaryServerFormatterSinkProvider();
                             IClientFormatterSinkProvider clientSinkProvider = new BinaryClientFormatterSinkProvider();
 
-                            BinaryServerFormatterSinkProvider binaryProv
-                                = serverSinkProvider
-                                  as BinaryServerFormatterSinkProvider;
-                            binaryProv.TypeFilterLevel
+                            serverSinkProvider.TypeFilterLevel
                                 = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                             //启用服务侦听
@@ -168,7 +161,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                     }
 
                 }
-                if (ErrorInfo != "") IXVOTEC.MSRP.ServerCommon.MSRPDiagnostics.Instance.LoginEvent(null, "在注册服务器信道过程中发生以下错误:" + ErrorInfo, System.Diagnostics.EventLogEntryType.Error);
+                if (ErrorInfo != "") MSRPDiagnostics.Instance.LoginEvent(null, "在注册服务器信道过程中发生以下错误:" + ErrorInfo, System.Diagnostics.EventLogEntryType.Error);
                 if (nCount == 0) return false;
 
                 return true;
