@@ -18,12 +18,12 @@ namespace IXVOTEC.MSRP.ServerCommon
             {
                 ClientMachineName = Dns.GetHostName();
                 ClientMachineIP = "";
-                IPHostEntry m_IPHostEntry = Dns.GetHostEntry(ClientMachineName);
-                foreach (IPAddress m_IPAddress in m_IPHostEntry.AddressList)
+                IPHostEntry pIPHostEntry = Dns.GetHostEntry(ClientMachineName);
+                foreach (IPAddress pIPAddress in pIPHostEntry.AddressList)
                 {
-                    if (m_IPAddress.AddressFamily == AddressFamily.InterNetwork)//IP V4 low 32bits IP Address
+                    if (pIPAddress.AddressFamily == AddressFamily.InterNetwork)//IP V4 low 32bits IP Address
                     {
-                        ClientMachineIP = m_IPAddress.ToString();
+                        ClientMachineIP = pIPAddress.ToString();
                         break;
                     }
                 }

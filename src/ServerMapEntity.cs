@@ -43,7 +43,7 @@ namespace IXVOTEC.MSRP.ServerCommon
         //license 对象
         private IAoInitialize m_pAoInitialize = null;
         //工作空间
-        private IWorkspace m_pEidtWorkSpace = null;
+        private IWorkspace m_pEditWorkSpace = null;
         /// <summary>
         /// Set only as a side effect of GetVersionedWorkspace. It stays null until LoadMemoryMap
         /// has run.
@@ -156,11 +156,11 @@ namespace IXVOTEC.MSRP.ServerCommon
                 IConflictClass pConfClass = pEnumConflictClass.Next();
 
                 //特征工作空间
-                IFeatureWorkspace RecentFeatureWorkspace = StartEditingVersionEdit as IFeatureWorkspace;
+                IFeatureWorkspace StartEditingWorkspace = StartEditingVersionEdit as IFeatureWorkspace;
                 // All four workspaces come from casting the versions. This relies on a version
                 // object also being a feature workspace, which is how ArcObjects versions behave.
-                IFeatureWorkspace PreRelWorkspace = PreReconcileVersionEdit as IFeatureWorkspace;
-                IFeatureWorkspace RelWorkspace = ReconcileVersionEdit as IFeatureWorkspace;
+                IFeatureWorkspace PreReconcileWorkspace = PreReconcileVersionEdit as IFeatureWorkspace;
+                IFeatureWorkspace ReconcileWorkspace = ReconcileVersionEdit as IFeatureWorkspace;
                 // The version being edited, where the conflicts are resolved.
                 IFeatureWorkspace CurWorkspace = pCurVersionEdit as IFeatureWorkspace;
 
@@ -173,7 +173,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                     // name in each of the three versions.
                     IDataset ds = pConfClass as IDataset;
 
-                    //编辑9点删除
+                    //编辑删除
                     if (pSet != null && pSet.Count > 0)
                     {
 
@@ -182,11 +182,11 @@ namespace IXVOTEC.MSRP.ServerCommon
                         // In the ArcObjects ID enumerator, -1 marks the end of the IDs.
                         while (intOID != -1)
                         {
-                            IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pPreReconcileFeatClass = PreReconcileWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pFromFeatClass = StartEditingWorkspace.OpenFeatureClass(ds.Name);
 
-                            //删除该要素O
+                            //删除该要素
                             IFeature pDestFeature = pCurFeatClass.GetFeature(intOID);
                             // The edit side deleted this feature and the other side updated it.
                             // Deleting it in the edited version makes the deletion win.
@@ -196,7 +196,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                         }
                     }
 
-                    //背景9点删除
+                    //背景删除
                     pSet = pConfClass.UpdateDeletes;
                     if (pSet != null && pSet.Count > 0)
                     {
@@ -205,9 +205,9 @@ namespace IXVOTEC.MSRP.ServerCommon
                         int intOID = pFeatIds.Next();
                         while (intOID != -1)
                         {
-                            IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pPreReconcileFeatClass = PreReconcileWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pFromFeatClass = StartEditingWorkspace.OpenFeatureClass(ds.Name);
 
                             //调整保留该要素
                             pConfClass.RestoreRow(intOID);
@@ -226,16 +226,16 @@ namespace IXVOTEC.MSRP.ServerCommon
                         int intOID = pFeatIds.Next();
                         while (intOID != -1)
                         {
-                            IFeatureClass pWillReConFeatureClass = PreRelWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pPreReconcileFeatClass = PreReconcileWorkspace.OpenFeatureClass(ds.Name);
                             IFeatureClass pCurFeatClass = CurWorkspace.OpenFeatureClass(ds.Name);
-                            IFeatureClass pFromFeatClass = RecentFeatureWorkspace.OpenFeatureClass(ds.Name);
+                            IFeatureClass pFromFeatClass = StartEditingWorkspace.OpenFeatureClass(ds.Name);
 
                             //将协调前版本中的要素复制到当前版本中
                             IFeature pDestFeature = pCurFeatClass.GetFeature(intOID);
                             // Both sides changed the feature. The pre-reconcile copy, which is
                             // this session's edit, overwrites the attributes and shape of the
                             // edited version's feature.
-                            IFeature pSrcFeature = pWillReConFeatureClass.GetFeature(intOID);
+                            IFeature pSrcFeature = pPreReconcileFeatClass.GetFeature(intOID);
                             CloneFeature(pSrcFeature, pDestFeature);
                             intOID = pFeatIds.Next();
                         }
@@ -310,7 +310,7 @@ namespace IXVOTEC.MSRP.ServerCommon
 
         public IWorkspace CurWorkSpace
         {
-            get { return m_pEidtWorkSpace; }
+            get { return m_pEditWorkSpace; }
         }
 
         public NameValueCollection NeedFeatureLayerName
@@ -351,9 +351,9 @@ namespace IXVOTEC.MSRP.ServerCommon
                 m_pMemoryMap = new MapClass();
 
                 //根据指定版本的名称,得出工作空间
-                m_pEidtWorkSpace = GetVersionedWorkspace(GetDefaultWorkspace(), m_ShortVersionName, MSRPBaseConfig.Instance.SdeServiceInfo.SdeLayerOwner, true);
+                m_pEditWorkSpace = GetVersionedWorkspace(GetDefaultWorkspace(), m_ShortVersionName, MSRPBaseConfig.Instance.SdeServiceInfo.SdeLayerOwner, true);
                 //判断工作空间(查看数据库是否正确)
-                if (m_pEidtWorkSpace == null)
+                if (m_pEditWorkSpace == null)
                     throw new Exception("打开SDE工作空间错误");
 
                 //加载矢量图层
@@ -395,7 +395,7 @@ namespace IXVOTEC.MSRP.ServerCommon
             {
                 // The cast throws if the workspace has not been opened yet. The exception is
                 // logged and false is returned.
-                IWorkspaceEdit pWorkEdit = (IWorkspaceEdit)m_pEidtWorkSpace;
+                IWorkspaceEdit pWorkEdit = (IWorkspaceEdit)m_pEditWorkSpace;
 
                 //强制停止编辑并保存，以确保SDE和Map中的数据为现在最新数据
                 if (pWorkEdit.IsBeingEdited()) pWorkEdit.StopEditing(true);
@@ -553,11 +553,11 @@ namespace IXVOTEC.MSRP.ServerCommon
             try
             {
                 //解析域名
-                IPAddress pIPT = null;
+                IPAddress pIPAddress = null;
                 // When the configured server is an IP address that belongs to this machine, the
                 // machine name is used in its place. A host name that is not an address is
                 // returned unchanged, and any resolution failure also falls back to the input.
-                if (IPAddress.TryParse(SdeServiceNameOrIP, out pIPT))
+                if (IPAddress.TryParse(SdeServiceNameOrIP, out pIPAddress))
                 {
                     IPAddress[] localaddrs = Dns.GetHostAddresses(System.Environment.MachineName);
                     foreach (IPAddress ip in localaddrs)
@@ -622,20 +622,20 @@ namespace IXVOTEC.MSRP.ServerCommon
                 IVersion pVer = pVersionedWS.DefaultVersion;
 
                 IVersion pVersion = null;
-                IEnumVersionInfo pEnumVersinInfo = pVersionedWS.Versions;
-                IVersionInfo pVersinInfo = pEnumVersinInfo.Next();
+                IEnumVersionInfo pEnumVersionInfo = pVersionedWS.Versions;
+                IVersionInfo pVersionInfo = pEnumVersionInfo.Next();
 
                 //循环得到版本
-                while (pVersinInfo != null)
+                while (pVersionInfo != null)
                 {
                     // The versions are listed first so that an absent version is recognised
                     // without catching the exception FindVersion would throw.
-                    if (pVersinInfo.VersionName.ToUpper() == VersionFullName)
+                    if (pVersionInfo.VersionName.ToUpper() == VersionFullName)
                     {
                         pVersion = pVersionedWS.FindVersion(VersionFullName.ToUpper());
                         break;
                     }
-                    pVersinInfo = pEnumVersinInfo.Next();
+                    pVersionInfo = pEnumVersionInfo.Next();
                 }
 
                 //是否存在过这个版本
@@ -733,12 +733,12 @@ namespace IXVOTEC.MSRP.ServerCommon
         //逐一加载SDE中的数据到内存地图
         private bool LoadFeatureLayerToMap(IMap pMap, NameValueCollection CollLayerName)
         {
-            string strDataSetName;
+            string strClassName;
             try
             {
                 // Only feature classes inside feature datasets are visited. A standalone feature
                 // class is never loaded even if it is listed.
-                IEnumDataset pEnuDataset = m_pEidtWorkSpace.get_Datasets(esriDatasetType.esriDTFeatureDataset);
+                IEnumDataset pEnuDataset = m_pEditWorkSpace.get_Datasets(esriDatasetType.esriDTFeatureDataset);
                 IFeatureClassContainer pFeaClassCon = null;
                 IFeatureClass pFeaClass = null;
                 IFeatureLayer pFeaLayer = null;
@@ -757,9 +757,9 @@ namespace IXVOTEC.MSRP.ServerCommon
                         string pCurLayerName = CollLayerName.Get(i);
                         if (pCurLayerName.ToUpper() == pPubLayerName.ToUpper())
                         {
-                            strDataSetName = CollLayerName.GetKey(i);
+                            strClassName = CollLayerName.GetKey(i);
                             pFeaLayer = new FeatureLayerClass();
-                            pFeaClass = pFeaClassCon.get_ClassByName(strDataSetName);
+                            pFeaClass = pFeaClassCon.get_ClassByName(strClassName);
                             pFeaLayer.FeatureClass = pFeaClass;
                             // The layer takes the class alias as its name. GetLayerByName looks
                             // feature layers up by alias for this reason.
@@ -790,7 +790,7 @@ namespace IXVOTEC.MSRP.ServerCommon
                 IEnumDataset pEnumDataset;  // 申明EnumDataset对象
 
                 // 获取EnumDataset
-                pEnumDataset = m_pEidtWorkSpace.get_Datasets((esriDatasetType.esriDTAny));  // 获取EnumDataset对象
+                pEnumDataset = m_pEditWorkSpace.get_Datasets(esriDatasetType.esriDTAny);  // 获取EnumDataset对象
 
                 IDataset pDataset;      // 申明Dataset对象
                 pDataset = pEnumDataset.Next();
@@ -801,10 +801,10 @@ namespace IXVOTEC.MSRP.ServerCommon
                         pRasterDataset = (IRasterDataset)pDataset;  // 获取RasterDataset对象
                         for (int i = 0; i < CollLayerName.Count; i++)
                         {
-                            string pCODE = CollLayerName.GetKey(i);
+                            string strRasterName = CollLayerName.GetKey(i);
                             // Rasters are matched on the key, without regard to case. The break
                             // stops duplicate keys from adding the same raster twice.
-                            if (pDataset.Name.ToUpper() == pCODE.ToUpper())
+                            if (pDataset.Name.ToUpper() == strRasterName.ToUpper())
                             {
                                 IRasterLayer pRasterlyr;
 
@@ -839,26 +839,26 @@ namespace IXVOTEC.MSRP.ServerCommon
             {
                 // A NameValueCollection keeps repeated keys by joining their values, so adding the
                 // same layer twice leaves one key whose value holds both entries.
-                NameValueCollection lngNeedFeatureLayerName = new NameValueCollection();
+                NameValueCollection CollNeedFeatureLayerName = new NameValueCollection();
 
                 //公共
 
                 #region 综合面
                 string pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.综合面, EnumGeometryType.线);
                 string pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                 #endregion
 
                 #region 钻孔面
                 pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.钻孔面, EnumGeometryType.线);
                 pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                 #endregion
 
                 #region 井筒面
                 pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.井筒面, EnumGeometryType.点);
                 pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                 #endregion
 
                 //针对性
@@ -876,42 +876,42 @@ namespace IXVOTEC.MSRP.ServerCommon
                     #region 煤层分布面
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.煤层分布面, pCoalSeamCode, EnumGeometryType.面);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
 
-                    #region 煤层开采面1
+                    #region 煤层开采实际面
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.煤层开采实际面, pCoalSeamCode, EnumGeometryType.面);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
 
                     #region 岩层面
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.煤层岩层面, pCoalSeamCode, EnumGeometryType.点);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
 
                     #region 煤柱面
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.煤柱面, pCoalSeamCode, EnumGeometryType.线);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
 
                     #region 断层面
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.断层面, pCoalSeamCode, EnumGeometryType.面);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
 
                     #region 火烧区
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.火烧区, pCoalSeamCode, EnumGeometryType.面);
                     pDSName = ZipClassName.GetFullFeatDatasetName(pPubLayerName);
-                    lngNeedFeatureLayerName.Add(pPubLayerName, pDSName);
+                    CollNeedFeatureLayerName.Add(pPubLayerName, pDSName);
                     #endregion
                 }
                 #endregion
 
-                return lngNeedFeatureLayerName;
+                return CollNeedFeatureLayerName;
             }
             catch (Exception ex)
             {
@@ -925,7 +925,7 @@ namespace IXVOTEC.MSRP.ServerCommon
         {
             try
             {
-                NameValueCollection lngNeedFeatureLayerName = new NameValueCollection();
+                NameValueCollection CollNeedFeatureLayerName = new NameValueCollection();
                 string strPubLayerName = string.Empty;
                 string strDSName = string.Empty;
                 string strLayerCustomName = string.Empty;
@@ -975,7 +975,7 @@ namespace IXVOTEC.MSRP.ServerCommon
 
                                 strPubLayerName = ZipClassName.GetLayerFullName(enuLayerName, enuLayerType);
                                 strDSName = ZipClassName.GetFullFeatDatasetName(strPubLayerName);
-                                lngNeedFeatureLayerName.Add(strPubLayerName, strDSName);
+                                CollNeedFeatureLayerName.Add(strPubLayerName, strDSName);
                             }
                         }
                         //作用于各煤层的图层
@@ -1002,13 +1002,13 @@ namespace IXVOTEC.MSRP.ServerCommon
 
                                     strPubLayerName = ZipClassName.GetLayerFullName(enuLayerName, strCoalSeamCode, enuLayerType);
                                     strDSName = ZipClassName.GetFullFeatDatasetName(strPubLayerName);
-                                    lngNeedFeatureLayerName.Add(strPubLayerName, strDSName);
+                                    CollNeedFeatureLayerName.Add(strPubLayerName, strDSName);
                                 }
                             }
                         }
                     }
                 }
-                return lngNeedFeatureLayerName;
+                return CollNeedFeatureLayerName;
             }
             catch (Exception ex)
             {
@@ -1024,12 +1024,12 @@ namespace IXVOTEC.MSRP.ServerCommon
         {
             try
             {
-                NameValueCollection lngNeedRasterLayerName = new NameValueCollection();
+                NameValueCollection CollNeedRasterLayerName = new NameValueCollection();
 
                 string pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.遥感影像数据, EnumGeometryType.无);
                 // Raster values stay empty because only the keys are matched against dataset
                 // names.
-                lngNeedRasterLayerName.Add(pPubLayerName, "");
+                CollNeedRasterLayerName.Add(pPubLayerName, "");
 
                 //针对性
                 CoalSeamInfo[] pAllCoalSeamInfo = ZipClassName.CurMineCoalSeamInfo;  //取出全部煤层名称
@@ -1037,20 +1037,20 @@ namespace IXVOTEC.MSRP.ServerCommon
                 {
                     string pCoalSeamCode = pItemInfo.CoalSeamCode;
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.矿井量测数据, pCoalSeamCode, EnumGeometryType.无);
-                    lngNeedRasterLayerName.Add(pPubLayerName, "");
+                    CollNeedRasterLayerName.Add(pPubLayerName, "");
 
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.瓦斯量测数据, pCoalSeamCode, EnumGeometryType.无);
-                    lngNeedRasterLayerName.Add(pPubLayerName, "");
+                    CollNeedRasterLayerName.Add(pPubLayerName, "");
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.时间量测数据, pCoalSeamCode, EnumGeometryType.无);
-                    lngNeedRasterLayerName.Add(pPubLayerName, "");
+                    CollNeedRasterLayerName.Add(pPubLayerName, "");
 
                     // The same mine-wide imagery name is added once more for each seam. This
                     // repeats a key already added above.
                     pPubLayerName = ZipClassName.GetLayerFullName(EnumLayerName.遥感影像数据, EnumGeometryType.无);
-                    lngNeedRasterLayerName.Add(pPubLayerName, "");
+                    CollNeedRasterLayerName.Add(pPubLayerName, "");
                 }
 
-                return lngNeedRasterLayerName;
+                return CollNeedRasterLayerName;
             }
             catch (Exception ex)
             {
