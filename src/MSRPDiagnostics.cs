@@ -34,12 +34,6 @@ namespace IXVOTEC.MSRP.ServerCommon
         {
             if (m_SysEventLog != null)
             {
-                string strMessageType;
-                if (MessageType == EventLogEntryType.Error) strMessageType = "错误";
-                else if (MessageType == EventLogEntryType.Information) strMessageType = "信息";
-                else if (MessageType == EventLogEntryType.Warning) strMessageType = "警告";
-                else strMessageType = "其它";
-
                 m_SysEventLog.WriteEntry("MSRP数据服务--" + Convert.ToString(sender) + ":" + strMessage, MessageType);
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data.SqlClient;
 using System.Runtime.Remoting;
@@ -142,11 +141,6 @@ namespace IXVOTEC.MSRP.ServerCommon
                 IVersionEdit ReconcileVersionEdit = ReconcileVersion as IVersionEdit;
                 IVersion StartEditingVersion = pCurVersionEdit.StartEditingVersion;
                 IVersionEdit StartEditingVersionEdit = StartEditingVersion as IVersionEdit;
-
-                // These three dictionaries are filled nowhere in the method.
-                Dictionary<int, IFeature> DicWillEditFeature = new Dictionary<int, IFeature>();
-                Dictionary<int, IFeature> DicNewFromBaseFeature = new Dictionary<int, IFeature>();
-                Dictionary<int, IFeature> DicNewFromEditFeature = new Dictionary<int, IFeature>();
 
                 //对提交编辑图层进行循环
                 IEnumConflictClass pEnumConflictClass = pCurVersionEdit.ConflictClasses;
@@ -929,7 +923,6 @@ namespace IXVOTEC.MSRP.ServerCommon
                 string strPubLayerName = string.Empty;
                 string strDSName = string.Empty;
                 string strLayerCustomName = string.Empty;
-                string strLayerColName = string.Empty;
                 EnumGeometryType enuLayerType = EnumGeometryType.无;
                 Type typeLayerName = typeof(EnumLayerName);
 
