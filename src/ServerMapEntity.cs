@@ -151,10 +151,9 @@ namespace IXVOTEC.MSRP.ServerCommon
 
                 //特征工作空间
                 IFeatureWorkspace StartEditingWorkspace = StartEditingVersionEdit as IFeatureWorkspace;
-                // All four workspaces come from casting the versions. This relies on a version
+                // All three workspaces come from casting the versions. This relies on a version
                 // object also being a feature workspace, which is how ArcObjects versions behave.
                 IFeatureWorkspace PreReconcileWorkspace = PreReconcileVersionEdit as IFeatureWorkspace;
-                IFeatureWorkspace ReconcileWorkspace = ReconcileVersionEdit as IFeatureWorkspace;
                 // The version being edited, where the conflicts are resolved.
                 IFeatureWorkspace CurWorkspace = pCurVersionEdit as IFeatureWorkspace;
 
